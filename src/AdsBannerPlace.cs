@@ -1,4 +1,3 @@
-using cymerel.Constants;
 using UnityEngine;
 
 namespace cymerel {

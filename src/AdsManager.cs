@@ -1,5 +1,4 @@
 using System;
-using cymerel.Constants;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.SceneManagement;

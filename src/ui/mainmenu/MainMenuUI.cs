@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using cymerel.Ads;
 using cymerel.Scriptable;
-using cymerel.Scriptable.Analytics_events;
 using cymerel.Utility;
 
 namespace cymerel.ui.mainmenu

@@ -154,7 +154,7 @@ namespace cymerel.ui.mainmenu
 			textSize.text = $"{wh.x} x {wh.y}";
 			Debug.Log( string.Empty + textSize.text );
 
-			textureToStitch = CreateScaledCopy( sourceTexture, wh.x );
+			textureToStitch = CreateScaledCopy( sourceTexture, size );
 			
 			CreateSprite();
 		}

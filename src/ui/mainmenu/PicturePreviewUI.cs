@@ -1,9 +1,7 @@
 using System.Collections;
 using System.IO;
-using cymerel.Quantization;
 using cymerel.Scriptable;
 
-using cymerel.Scriptable.Analytics_events;
 
 using TMPro;
 
