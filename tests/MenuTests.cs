@@ -70,6 +70,10 @@ public class MenuTests : GameTest
         Assert.Equal(1, Field.pixels[2, 3].currentColor);
         Assert.Equal(0, Field.pixels[2, 2].currentColor);
         Assert.Equal(47, Field.Instance.CountUnstitchedCells());
+        var screen = Host.Dump();
+        Assert.Equal(48, Regex.Matches(screen, "^cell\\(Clone\\)", RegexOptions.Multiline).Count);
+        Assert.Contains("at 1.92,1.28\n  letter \"\"", screen);
+        Assert.Contains("at 1.28,1.28\n  letter \"1\"", screen);
     }
 
     [Fact]

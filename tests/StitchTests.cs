@@ -70,6 +70,7 @@ public class StitchTests : GameTest
         Run("wait 0.2");
         Assert.Single(Field.WorkPalette.Rgba);
         Assert.Equal(5, Field.Instance.CountUnstitchedCells());
+        Assert.DoesNotContain("at 0.64,0\n", Host.Dump());
 
         Field.Save();
         var data = File.ReadAllBytes(Path.Combine(Data, "clear.data"));
