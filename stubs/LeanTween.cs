@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum LeanTweenType { linear, easeInOutSine }
+public enum LeanTweenType { easeInOutSine }
 
 public class LTDescr
 {
@@ -13,7 +13,7 @@ public class LTDescr
     internal Vector3 to;
     internal float time;
     internal float elapsed;
-    internal LeanTweenType ease;
+    internal LeanTweenType? ease;
     internal Action onComplete;
 
     public LTDescr setEase(LeanTweenType easeType)

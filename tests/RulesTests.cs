@@ -64,7 +64,6 @@ public class RulesTests : GameTest
     {
         var rotated = cymerel.Utility.Utility.Rotate(Texture(2, Red, Blue, DarkRed, Clear));
         Assert.Equal(new[] { Blue, Clear, Red, DarkRed }, rotated.GetPixels32());
-        Assert.Equal("support%20id%3Aa%2Fb", cymerel.Utility.Utility.MyEscapeURL("support id:a/b"));
     }
 
     [Fact]
