@@ -8,8 +8,10 @@ namespace cymerel {
 	/// The game's settings, read from config.json in the streaming assets.
 	/// </summary>
 	public static class Config {
+		private static JObject values;
+
 		private static JObject Values {
-			get { return JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config.json"))); }
+			get { return values ?? (values = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config.json")))); }
 		}
 
 		public static List<string> testDevices { get { return Values["test_devices"].ToObject<List<string>>(); } }

@@ -18,12 +18,16 @@ namespace cymerel
         private int slotY;
         private Field field;
         private Vector2Int pixel = Vector2Int.one * -1;
+        private SpriteRenderer spriteRenderer;
+        private TextMeshPro letter;
 
         public void Init(int x, int y, Field field)
         {
             slotX = x;
             slotY = y;
             this.field = field;
+            spriteRenderer = GetComponent<SpriteRenderer>();
+            letter = transform.GetChild(0).GetComponent<TextMeshPro>();
             field.OnCameraMoved += OnCameraMoved;
             field.OnPixelClick += OnPixelClick;
             field.OnColorChanged += color => Draw();
@@ -83,10 +87,9 @@ namespace cymerel
             }
 
             bool stitched = p.currentColor > 0;
-            var spriteRenderer = GetComponent<SpriteRenderer>();
             spriteRenderer.sprite = stitched ? field.PixelSprite : field.CellSprite;
             spriteRenderer.color = stitched ? Field.WorkPalette.GetColor(p.currentColor - 1) : Color.white;
-            transform.GetChild(0).GetComponent<TextMeshPro>().text = stitched ? string.Empty : Field.paletteLetters[p.targetColor - 1];
+            letter.text = stitched ? string.Empty : Field.paletteLetters[p.targetColor - 1];
         }
     }
 }

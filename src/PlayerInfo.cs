@@ -9,22 +9,31 @@ namespace cymerel {
 		/// Named counters kept between runs in a file under persistentDataPath; an unset key reads 0.
 		/// </summary>
 		public static class Inventory {
-			private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "inventory.json"); } }
+			private static Dictionary<string, long> values;
+			private static string valuesPath;
 
-			private static Dictionary<string, long> Read() {
-				if (!File.Exists(FilePath)) return new Dictionary<string, long>();
-				return JsonConvert.DeserializeObject<Dictionary<string, long>>(File.ReadAllText(FilePath));
+			/// <summary>
+			/// Read once from the file of the current persistentDataPath; every Set writes it back.
+			/// </summary>
+			private static Dictionary<string, long> Values {
+				get {
+					var path = Path.Combine(Application.persistentDataPath, "inventory.json");
+					if (path != valuesPath) {
+						valuesPath = path;
+						values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, long>>(File.ReadAllText(path)) : new Dictionary<string, long>();
+					}
+					return values;
+				}
 			}
 
 			public static long Get(string key) {
 				long value;
-				return Read().TryGetValue(key, out value) ? value : 0;
+				return Values.TryGetValue(key, out value) ? value : 0;
 			}
 
 			public static void Set(string key, long value) {
-				var values = Read();
-				values[key] = value;
-				File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+				Values[key] = value;
+				File.WriteAllText(valuesPath, JsonConvert.SerializeObject(values));
 			}
 
 			public static void Add(string key, long amount) {
