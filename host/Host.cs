@@ -122,7 +122,7 @@ public static class Host
         var album = Child("album", submenus);
         Set(album.AddComponent<AlbumController>(), "prefabPicture", Preview("work", album), "contenTransform", Child("works", album).transform, "_scrollRect", album.AddComponent<ScrollRect>());
 
-        var names = Child("groupNames", menu);
+        var names = Child("groupNames", main);
         names.GetComponent<RectTransform>().rect = new Rect(0, 0, 1080, 100);
         var grid = Child("grid", names);
         grid.GetComponent<RectTransform>().rect = new Rect(0, 0, 600, 100);

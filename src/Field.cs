@@ -690,7 +690,6 @@ namespace cymerel
                     {
                         var c = Vector3.Lerp(previousPixel, v, ((float) index) / interpolate);
                         var p = new Vector2Int((int) (c.x / cellSize), (int) (c.y / cellSize));
-                        previousPixel = c;
                         if (oldPixel == p)
                         {
                             continue;
@@ -704,6 +703,7 @@ namespace cymerel
                         oldPixel = p;
                     }
 
+                    previousPixel = v;
                     break;
                 }
                 case TouchPhase.Stationary:

@@ -139,6 +139,22 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void FailedPhotoLoadClosesTheOverlayAndALaterPhotoLoads()
+    {
+        Start(device: true);
+        var notAPicture = System.IO.Path.Combine(Data, "x.png");
+        System.IO.File.WriteAllText(notAPicture, "not a picture");
+        Run("photo " + notAPicture, "click btnImport", "click btnPick", "wait 0.1");
+        Assert.False(Shown("WorkInProgressGearUI(Clone)"));
+        Assert.False(Shown("BlackScreen"));
+
+        Run("photo " + Photo(400, 300), "click btnPick", "wait 0.1");
+        Assert.Equal("200 x 150", Find<TextMeshProUGUI>("size").text);
+        Assert.False(Shown("WorkInProgressGearUI(Clone)"));
+        Assert.False(Shown("BlackScreen"));
+    }
+
+    [Fact]
     public void SettingsButtonOpensANewCopyBehindTheBlackScreen()
     {
         Start();

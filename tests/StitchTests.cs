@@ -35,6 +35,17 @@ public class StitchTests : GameTest
     }
 
     [Fact]
+    public void OneFrameDragAcrossARowStitchesEveryCell()
+    {
+        Start(device: true);
+        Open(0);
+        Choose(1);
+        Run("touches " + ScreenOf(0, 0), "touches " + ScreenOf(7, 0), "lift");
+        Assert.All(Enumerable.Range(0, 8), x => Assert.Equal(1, Field.pixels[0, x].currentColor));
+        Assert.Equal(40, Field.Instance.CountUnstitchedCells());
+    }
+
+    [Fact]
     public void FinishedPictureIsSavedSharedAndResumesFromMyWorks()
     {
         Start(device: true);

@@ -83,6 +83,7 @@ namespace cymerel.ui.mainmenu
 			if ( texture == null )
 			{
 				Debug.LogError( "Failed to load texture url:" + url );
+				Singleton<WorkInProgressGearUI>.CloseIfAwaken();
 				yield break;
 			}
 
