@@ -14,6 +14,7 @@ namespace cymerel {
 
 		protected static Action<bool> _videoRewardCallback;
 		protected static GameObject _videoRewardListener;
+		protected static bool _videoRewarded;
 
 		public static string idfa { get; private set; }
 
@@ -104,6 +105,9 @@ namespace cymerel {
 			// Only one callback is held, so a newer request replaces the callback of an earlier
 			// one still loading.
 			interstitialCallback = _interstitialCallback;
+			if (interstitial != null) {
+				interstitial.Destroy();
+			}
 			interstitial = new InterstitialAd("ca-app-pub-0000000000000000/1111111111");
 			interstitial.OnAdLoaded += HandleOnInterstitialLoaded;
 			interstitial.OnAdFailedToLoad += HandleOnInterstitialFailedToLoad;
@@ -183,6 +187,7 @@ namespace cymerel {
 			_videoRewardCallback = callback;
 			_videoRewardListener = target;
 			if (HasRewardedVideoReady) {
+				_videoRewarded = false;
 				rewardBasedVideo.Show();
 			}
 		}
@@ -207,10 +212,10 @@ namespace cymerel {
 			// The next video starts loading right after one closes, so a later call can find one
 			// ready.
 			RequestRewardBasedVideo();
-			// The callback gets true on close and runs only while the listener object still
-			// exists; the rewarded event only logs.
+			// The callback gets whether the video was watched to its reward, and runs only while
+			// the listener object still exists.
 			if (_videoRewardListener != null) {
-				_videoRewardCallback(true);
+				_videoRewardCallback(_videoRewarded);
 			}
 		}
 
@@ -218,6 +223,7 @@ namespace cymerel {
 			string type = args.Type;
 			double amount = args.Amount;
 			Dlog("HandleRewardBasedVideoRewarded event received for " + amount.ToString() + " " + type);
+			_videoRewarded = true;
 		}
 
 		public void HandleRewardBasedVideoLeftApplication(object sender, EventArgs args) {
