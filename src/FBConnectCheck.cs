@@ -22,7 +22,7 @@ public class FBConnectCheck : MonoBehaviour
 
         }
 
-        void OnDisable()
+        void OnDestroy()
         {
             Singleton<FacebookManager>.Instance.OnFacebookConnected -= FacebookManager_Instance_onFacebookConnected;
         }

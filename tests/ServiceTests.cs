@@ -1,5 +1,6 @@
 using Billing;
 using cymerel;
+using UnityEngine;
 using Xunit;
 
 public class ServiceTests : GameTest
@@ -121,6 +122,10 @@ public class ServiceTests : GameTest
     {
         Start();
         Assert.True(Shown("btnFacebook"));
+        var button = GameObject.Find("btnFacebook");
+        button.SetActive(false);
+        Run("wait 0.1");
+        button.SetActive(true);
         Run("click btnFacebook");
         Assert.False(Shown("btnFacebook"));
         Assert.True(FacebookManager.IsLoggedIn);
