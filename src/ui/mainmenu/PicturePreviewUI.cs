@@ -98,6 +98,14 @@ namespace cymerel.ui.mainmenu
 			CoreManager.LoadMainScene( myPictureAsset );
 		}
 
+		private void OnDestroy()
+		{
+			if ( Singleton<SubscriptionController>.IsAwake )
+			{
+				Singleton<SubscriptionController>.Instance.OnActivateSubscription -= InstanceOnOnActivateSubscription;
+			}
+		}
+
 		private void InstanceOnOnActivateSubscription( SubscriptionProduct product )
 		{
 			// This handler is one-shot: it unsubscribes on the first activation event, and the
