@@ -136,6 +136,10 @@ public class MenuTests : GameTest
         Assert.Equal("200 x 150", Find<TextMeshProUGUI>("size").text);
         Run("wait 0.1");
         Assert.False(Shown("BlackScreen"));
+
+        Run("photo " + Photo(300, 400), "click btnPick");
+        Assert.Equal("150 x 200", Find<TextMeshProUGUI>("size").text);
+        Assert.Equal(new Rect(0, 0, 150, 200), Find<Image>("target").sprite.rect);
     }
 
     [Fact]

@@ -141,7 +141,7 @@ namespace UnityEngine
     public class Grid : Component { }
 
     /// <summary>Loads a file:// address at once; texture decodes it.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly byte[] bytes;
 
@@ -161,6 +161,8 @@ namespace UnityEngine
                 return bytes != null && t.LoadImage(bytes) ? t : null;
             }
         }
+
+        public void Dispose() { }
     }
 }
 

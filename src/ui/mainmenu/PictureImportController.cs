@@ -80,6 +80,7 @@ namespace cymerel.ui.mainmenu
 			yield return www;
 
 			var texture = www.texture;
+			www.Dispose();
 			if ( texture == null )
 			{
 				Debug.LogError( "Failed to load texture url:" + url );
@@ -88,8 +89,10 @@ namespace cymerel.ui.mainmenu
 			}
 
 			// The source is fixed at 200, the largest size, and the slider is moved to its last
-			// index to match.
+			// index to match; one already there raises no change, so the new source is scaled here.
 			sourceTexture = CreateScaledCopy( texture, 200 );
+			if ( sizeSlider.value == sizeSlider.maxValue )
+				SizeValueChanged( sizeSlider.value );
 			sizeSlider.value = sizeSlider.maxValue;
 
 			Singleton<WorkInProgressGearUI>.CloseIfAwaken();
