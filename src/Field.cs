@@ -186,7 +186,7 @@ namespace cymerel
             myCamera = Camera.main;
             // Waits a frame before Init so Camera.main and other singletons used below are set up.
             yield return new WaitForEndOfFrame();
-            Init(pictureToStich ? pictureToStich : defaultPicture);
+            Init(pictureToStich = pictureToStich ? pictureToStich : defaultPicture);
             CameraController.Instance.OnCameraZoom += InstanceOnOnCameraZoom;
             PlayerInfo.Inventory.Set("sewingmachine", 0);
             var aspect = (float) Screen.width / (float) Screen.height;
@@ -519,18 +519,23 @@ namespace cymerel
 
 
         /// <summary>
-        /// Mistakes are a set of cells, so the same cell reported twice counts once.
+        /// Mistakes are a set of cells, so the same cell reported twice counts once; the count
+        /// moves on from the one a restored work starts with.
         /// </summary>
         public static void SetMistake(DynamicCell dc)
         {
-            errors.Add(dc);
-            PlayerInfo.Inventory.Set("mistakes", errors.Count);
+            if (errors.Add(dc))
+            {
+                PlayerInfo.Inventory.Add("mistakes", 1);
+            }
         }
 
         public static void ClearMistake(DynamicCell dc)
         {
-            errors.Remove(dc);
-            PlayerInfo.Inventory.Set("mistakes", errors.Count);
+            if (errors.Remove(dc))
+            {
+                PlayerInfo.Inventory.Add("mistakes", -1);
+            }
         }
 
 
