@@ -22,7 +22,7 @@ namespace cymerel.ui.mainmenu
 		private GameObject pin;
 
 		[SerializeField]
-		private GameObject сoil;
+		private GameObject coil;
 
 		[SerializeField]
 		private GameObject dollar;
@@ -37,7 +37,7 @@ namespace cymerel.ui.mainmenu
 		private void Awake()
 		{
 			if (pin  != null) pin.SetActive( false );
-			if (сoil  != null) сoil.SetActive( false );
+			if (coil  != null) coil.SetActive( false );
 		}
 
 		private void Start()
