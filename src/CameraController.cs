@@ -45,11 +45,11 @@ namespace cymerel {
 				// otherwise it is a pinch.
 				if (dot > 0) {
 
-					var fPrev = myCamera.ScreenToWorldPoint(touchZero.position);
-					var sPrev = myCamera.ScreenToWorldPoint(touchZeroPrevPos);
+					var touchZeroWorld = myCamera.ScreenToWorldPoint(touchZero.position);
+					var touchZeroPrevWorld = myCamera.ScreenToWorldPoint(touchZeroPrevPos);
 
 					if (Input.touches[0].phase != TouchPhase.Moved) return;
-					var diff = fPrev - sPrev;
+					var diff = touchZeroWorld - touchZeroPrevWorld;
 					diff.z = 0;
 					// The camera moves against the finger's world motion so the content follows
 					// the finger. Zeroing z keeps the camera depth.
@@ -57,16 +57,16 @@ namespace cymerel {
 					TouchThreshold = touchThreshold;
 				}	else 	 {
 					if (dot < 0.2f) {
-						var fPrev = myCamera.ScreenToWorldPoint(touchZero.position);
-						var sPrev = myCamera.ScreenToWorldPoint(touchZeroPrevPos);
-						var tPrev = myCamera.ScreenToWorldPoint(touchOne.position);
-						var qPrev = myCamera.ScreenToWorldPoint(touchOnePrevPos);
-						var fMag = (sPrev - qPrev).magnitude;
-						var sMag = (fPrev - tPrev).magnitude;
+						var touchZeroWorld = myCamera.ScreenToWorldPoint(touchZero.position);
+						var touchZeroPrevWorld = myCamera.ScreenToWorldPoint(touchZeroPrevPos);
+						var touchOneWorld = myCamera.ScreenToWorldPoint(touchOne.position);
+						var touchOnePrevWorld = myCamera.ScreenToWorldPoint(touchOnePrevPos);
+						var prevTouchDeltaMag = (touchZeroPrevWorld - touchOnePrevWorld).magnitude;
+						var touchDeltaMag = (touchZeroWorld - touchOneWorld).magnitude;
 						var curZoom = myCamera.orthographicSize;
 						// Old spread over new spread. Fingers moving from 2 to 4 world units apart
 						// halve the size and zoom in.
-						var koeff = fMag/sMag;
+						var koeff = prevTouchDeltaMag/touchDeltaMag;
 						ZoomSet(curZoom*koeff);
 						TouchThreshold = touchThreshold;
 					}
