@@ -54,16 +54,16 @@ namespace cymerel.ui.mainmenu
 			sprites.Add( rank.icon );
 
 			// Every Add re-centres the grid and highlights entry 0, whatever was selected before.
-			LU(0);
+			ScrollGrid(0);
 			OnRankChanged( 0 );
 		}
 
-		private void LU(float n)
+		private void ScrollGrid(float offset)
 		{
 			Canvas.ForceUpdateCanvases();
 			Vector2 v = grid.anchoredPosition;
-			// A negative n moves the grid left from its half-width resting position.
-			v.x = grid.rect.width / 2 + n;
+			// A negative offset moves the grid left from its half-width resting position.
+			v.x = grid.rect.width / 2 + offset;
 			grid.anchoredPosition = v;
 		}
 
@@ -85,7 +85,7 @@ namespace cymerel.ui.mainmenu
 			{
 				leftMoveScrollX = 0;
 			}
-			LU(-leftMoveScrollX);
+			ScrollGrid(-leftMoveScrollX);
 			
 			for ( int i = 0; i < names.Count; i++ )
 			{
