@@ -283,7 +283,7 @@ namespace cymerel
 
 
             PaletteIndexes = WorkPalette.Rgba.Count;
-            OnPictureLoaded.Invoke(PictureSizeX, (int) PictureSizeY, PaletteIndexes);
+            OnPictureLoaded.Invoke(PictureSizeX, PictureSizeY, PaletteIndexes);
             GenerateField();
             ArrangeCells(true);
             errors.Clear();
@@ -359,13 +359,13 @@ namespace cymerel
             if (pictureAsset.paletteAsset == null)
             {
                 Dlog("1");
-                PaletteIndexes = (int) pictureAsset.colors;
+                PaletteIndexes = pictureAsset.colors;
                 cq = new ColorQuantization(pix, PaletteIndexes, false, false);
             }
             else
             {
                 Dlog("11");
-                PaletteIndexes = (int) pictureAsset.paletteAsset.Colors.Count;
+                PaletteIndexes = pictureAsset.paletteAsset.Colors.Count;
                 cq = new ColorQuantization(pix, pictureAsset.paletteAsset.Colors, false);
             }
 

@@ -156,7 +156,7 @@ namespace cymerel.ui.mainmenu
 			Vector2Int wh = CalcResizes( sourceTexture, size );
 			
 			textSize.text = $"{wh.x} x {wh.y}";
-			Debug.Log( string.Empty + textSize.text );
+			Debug.Log( textSize.text );
 
 			textureToStitch = CreateScaledCopy( sourceTexture, size );
 			
