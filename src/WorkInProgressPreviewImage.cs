@@ -13,7 +13,7 @@ namespace cymerel
         public Texture2D CurrentTexture { get; private set; }
 
         public static readonly Color WrongPixel = new Color(0f, 0f, 0f, 0.5f);
-        public static readonly Color ClearPixel = new Color(1f, 1f, 1f, 0.4f);
+        public static readonly Color ClearPixel = new Color(1f, 1f, 1f, colorA);
         private const float colorA = 0.4f;
         
         private void Awake()
